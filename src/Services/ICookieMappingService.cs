@@ -9,7 +9,7 @@ namespace ElteTo.Optimizely.Services
     public interface ICookieMappingService
     {
         List<string> CookieCategories { get; set; }
-        string FindCategoryForCookie(string CookieName);
+        string? FindCategoryForCookie(string CookieName);
         void RegisterCookieInCategory(string CookieName, string Category);
         void RemoveCookie(string Name);
     }
