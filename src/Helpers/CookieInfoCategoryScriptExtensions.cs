@@ -53,7 +53,7 @@ namespace ElteTo.Optimizely.Helpers
             // other's span.
             var id = "id" + Guid.NewGuid();
 
-            stringsToAppend.Append("<span id=\"" + id + "\">");
+            stringsToAppend.Append("<span id=\"" + id + "\"></span>");
             var script = $@"
                 <script>
                     window.addEventListener('ElteToConsentGiven', function (event) {{
@@ -85,13 +85,12 @@ namespace ElteTo.Optimizely.Helpers
 
             var stringsToAppend = new StringBuilder();
 
-            // These are escaped but placed as bare statements, not inside quotes; a plain call
-            // such as init() passes through unchanged.
-            var consentJs = HttpUtility.JavaScriptStringEncode(consent);
-            var notconsentJs = HttpUtility.JavaScriptStringEncode(notconsent);
+            // These are placed as bare statements, not inside quotes, so they are used as given.
+            var consentJs = consent;
+            var notconsentJs = notconsent;
             var id = "id" + Guid.NewGuid();
 
-            stringsToAppend.Append("<span id=\"" + id + "\">");
+            stringsToAppend.Append("<span id=\"" + id + "\"></span>");
             var script = $@"
                 <script>
                     window.addEventListener('ElteToConsentGiven', function (event) {{

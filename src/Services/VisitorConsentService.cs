@@ -67,9 +67,16 @@ namespace ElteTo.Optimizely.Services
                 return null;
             }
 
-            // The payload is URL-decoded before parsing; text that is not valid JSON makes the
-            // serializer throw JsonException, which is not caught here.
-            return JsonSerializer.Deserialize<Consent>(HttpUtility.UrlDecode(ConsentCookie.Value.Value));
+            // The payload is URL-decoded before parsing; text that is not valid JSON gives null, so
+            // the fallback decides.
+            try
+            {
+                return JsonSerializer.Deserialize<Consent>(HttpUtility.UrlDecode(ConsentCookie.Value.Value));
+            }
+            catch (JsonException)
+            {
+                return null;
+            }
         }
         public bool IsUserExempt()
         {
@@ -136,12 +143,12 @@ namespace ElteTo.Optimizely.Services
 
             // Approved is checked before denied, so a category present in both lists counts as
             // approved.
-            if (Consent.ConsentsApproved.Contains(Category))
+            if (Consent.ConsentsApproved?.Contains(Category) == true)
             {
                 return true;
             }
 
-            if (Consent.ConsentsDenied.Contains(Category))
+            if (Consent.ConsentsDenied?.Contains(Category) == true)
             {
                 return false;
             }

@@ -19,6 +19,7 @@ namespace ElteTo.Optimizely.Tests
 
             Assert.Contains("if (ElteTo.getConsentGivenFor('cookie_cat_functional') || ElteTo.getConsentGivenFor('cookie_cat_marketing'))", script);
             Assert.Contains(@"innerHTML='it\u0027s \""on\""';", script);
+            Assert.Contains("\"></span>", script);
         }
 
         [Fact]
@@ -32,10 +33,10 @@ namespace ElteTo.Optimizely.Tests
         [Fact]
         public void ToCookieJavaScript_RunsOneOfTheTwoStatements()
         {
-            var script = Categories.ToCookieJavaScript("init()", "stop()");
+            var script = Categories.ToCookieJavaScript("init('a')", "stop()");
 
             Assert.Contains("if (ElteTo.getConsentGivenFor('cookie_cat_functional') || ElteTo.getConsentGivenFor('cookie_cat_marketing'))", script);
-            Assert.Contains("init();", script);
+            Assert.Contains("init('a');", script);
             Assert.Contains("stop()", script);
         }
 

@@ -66,6 +66,8 @@ namespace ElteTo.Optimizely.Tests
         public void Undecided_GivesFallbackConsent(bool fallbackConsent)
         {
             Assert.Equal(fallbackConsent, Service(fallbackConsent: fallbackConsent).ConsentsToCategory(ElteToCategories.MARKETING));
+            Assert.Equal(fallbackConsent, Service("{}", fallbackConsent: fallbackConsent).ConsentsToCategory(ElteToCategories.MARKETING));
+            Assert.Equal(fallbackConsent, Service("notjson", fallbackConsent: fallbackConsent).ConsentsToCategory(ElteToCategories.MARKETING));
 
             // The service reads the request current at call time, so this one is set up last.
             var withCookie = Service(MarketingAndStatisticApproved, fallbackConsent: fallbackConsent);
