@@ -85,20 +85,18 @@ namespace ElteTo.Optimizely.Helpers
 
             var stringsToAppend = new StringBuilder();
 
-            // These are placed as bare statements, not inside quotes, so they are used as given.
-            var consentJs = consent;
-            var notconsentJs = notconsent;
             var id = "id" + Guid.NewGuid();
 
             stringsToAppend.Append("<span id=\"" + id + "\"></span>");
+            // The statements are placed bare, not inside quotes, so they are used as given.
             var script = $@"
                 <script>
                     window.addEventListener('ElteToConsentGiven', function (event) {{
                         if ({clause}) {{ 
-                            {consentJs};
+                            {consent};
                         }}
                         else{{
-                            {notconsentJs}
+                            {notconsent}
                         }}
                     }});
               </script>
