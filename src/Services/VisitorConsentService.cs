@@ -62,7 +62,7 @@ namespace ElteTo.Optimizely.Services
             // and the next check catches that.
             var ConsentCookie = _context.HttpContext?.Request?.Cookies?.FirstOrDefault(c => c.Key == "ElteToConsent");
 
-            if (!ConsentCookie.HasValue || !ConsentCookie.HasValue || ConsentCookie.Value.Value == null)
+            if (!ConsentCookie.HasValue || ConsentCookie.Value.Value == null)
             {
                 return null;
             }
