@@ -44,10 +44,10 @@ namespace ElteTo.Optimizely.HtmlHelpers
                 foreach (var type in cookieCategories)
                 {
                     // Reads the category id stored in the enum member's StringValue attribute.
-                    string para = type.GetAttributesOfEnumValue<Attributes.Enums.StringValue>().Value;
-                    if (para != null && !mapped.Contains(para))
+                    string category = type.GetAttributesOfEnumValue<Attributes.Enums.StringValue>().Value;
+                    if (category != null && !mapped.Contains(category))
                     {
-                        mapped.Add(para);
+                        mapped.Add(category);
                     }
                 }
             }
